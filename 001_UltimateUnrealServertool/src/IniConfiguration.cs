@@ -52,6 +52,18 @@ public class IniConfiguration
         return true;
     }
 
+    /// <summary>
+    /// Creates the named file in the working folder when it is not there yet; the sections in
+    /// memory are left alone.
+    /// </summary>
+    public static bool Create(String Name)
+    {
+        String FullPath = System.IO.Path.Combine(Directory.GetCurrentDirectory(), Name);
+        if (!File.Exists(FullPath))
+            File.Create(FullPath).Close();
+        return true;
+    }
+
     public static bool SaveFile(String Path)
     {
         StreamWriter R = new StreamWriter(Directory.GetCurrentDirectory()+Path);

@@ -56,7 +56,7 @@ public class UZ
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool DecompressUZ3(string src, string dst)
         {
-            return(UT99.DecompressFile(src, dst));
+            return(UE3.DecompressFile(src, dst));
         }
         #endregion
 }

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Net;
-using UzLib;
+using uzLib;
 namespace UltimateUnrealServertool
 {
     public partial class RedirectForm : Form
@@ -471,10 +471,10 @@ namespace UltimateUnrealServertool
             prog = progressFiorm;
             progressFiorm.Show();
         }
-        private void UploadFile(string _UploadPath, string _FTPUser, string _FTPPass, string _FileName)
+        private bool UploadFile(string _UploadPath, string _FTPUser, string _FTPPass, string _FileName)
         {
             FileInfo fileInfo = new FileInfo(_FileName);
-            FtpWebRequest ftpWebRequest = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + _UploadPath + "/" + fileInfo.Name + fileInfo.Extension));
+            FtpWebRequest ftpWebRequest = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + _UploadPath + "/" + fileInfo.Name));
             ftpWebRequest.Credentials = new NetworkCredential(_FTPUser, _FTPPass);
             // KeepAlive leaves the control connection open after the transfer, so later uploads to
             // the same server can reuse it.
@@ -511,12 +511,14 @@ namespace UltimateUnrealServertool
                 fileStream.Close();
                 if (fileStream != null)
                     fileStream.Dispose();
+                return true;
             }
             catch (Exception ex)
             {
                 // Any failure from connecting, reading or writing is reported here, and the method
                 // returns without rethrowing, so the caller carries on with the next file.
                 MessageBox.Show(ex.Message, "Upload Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return false;
             }
         }
         /// <summary>
@@ -641,6 +643,7 @@ namespace UltimateUnrealServertool
                     // Setting bUpload here stops the completion handler from starting a second set
                     // of upload workers.
                     bUpload = true;
+                    Initialize();
                     LoadUploadFiles();
                     int num = 0;
                     if (0 < NThreads)
@@ -773,6 +776,130 @@ namespace UltimateUnrealServertool
             }
             while (num < Directories.Items.Count);
         }
+
+        /// <summary>
+        /// The package files that LoadFiles found in the server's folders and the additional paths.
+        /// </summary>
+        private List<string> Files = new List<string>();
+        /// <summary>
+        /// The files to upload; upload worker k takes files k, k + NThreads, k + 2 * NThreads...
+        /// </summary>
+        private List<string> Uploads = new List<string>();
+
+        private void LoadFiles()
+        {
+            if (!IsValidPath())
+            {
+                foreach (string sub in new string[] { "System", "Maps", "Sounds", "Music", "Textures" })
+                    global::System.IO.Directory.CreateDirectory(Path.Combine(Directory.Text, sub));
+            }
+            List<string> folders = new List<string>();
+            foreach (string sub in new string[] { "Maps", "System", "Textures", "Sounds", "Music", "StaticMeshes", "Animations" })
+                folders.Add(Directory.Text + "\\" + sub);
+            foreach (object path in Directories.Items)
+                folders.Add(path.ToString());
+            Files = new List<string>();
+            foreach (string folder in folders)
+            {
+                if (global::System.IO.Directory.Exists(folder))
+                {
+                    foreach (string file in global::System.IO.Directory.GetFiles(folder))
+                        if (IsUFile(file))
+                            Files.Add(file);
+                }
+            }
+            maxinc = Files.Count;
+        }
+
+        /// <summary>
+        /// Compresses every file LoadFiles found into the Redirect folder; bStock is false when the
+        /// stock files in UploadFiles are left out. With bForUpload the files written are kept in
+        /// Uploads.
+        /// </summary>
+        private void CompressFiles(bool bStock, bool bForUpload)
+        {
+            Uploads = new List<string>();
+            bool bUZ2 = Compression.SelectedIndex == 1;
+            foreach (string file in Files)
+            {
+                if (processor.CancellationPending)
+                {
+                    Uploads.Clear();
+                    return;
+                }
+                string name = Path.GetFileName(file);
+                string target = Path.Combine(Path.Combine(Directory.Text, "Redirect"), name + (bUZ2 ? ".uz2" : ".uz"));
+                compindex++;
+                if ((!bStock && IsStockFile(name)) || (!bDoAll && File.Exists(target)))
+                    prog.AddMessage("Skipped " + name);
+                else
+                {
+                    try
+                    {
+                        if (bUZ2 ? UZ.CompressUZ2(file, target) : UZ.CompressUZ1(file, target))
+                        {
+                            prog.AddMessage("Compressed " + name);
+                            if (bForUpload)
+                                Uploads.Add(target);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        prog.AddMessage("Failed to compress " + name + ": " + ex.Message);
+                    }
+                }
+                prog.SetProgress(compindex, maxinc);
+            }
+        }
+
+        private bool IsStockFile(string name)
+        {
+            foreach (string[] list in UploadFiles)
+                foreach (string stock in list)
+                    if (string.Compare(stock, name, true) == 0)
+                        return true;
+            return false;
+        }
+
+        /// <summary>
+        /// "Upload All" uploads the whole Redirect folder; the other operations upload what
+        /// CompressFiles kept.
+        /// </summary>
+        private void LoadUploadFiles()
+        {
+            if (Operation.SelectedIndex == 4)
+            {
+                Uploads = new List<string>();
+                if (global::System.IO.Directory.Exists(Directory.Text + "\\Redirect"))
+                    Uploads.AddRange(global::System.IO.Directory.GetFiles(Directory.Text + "\\Redirect"));
+            }
+        }
+
+        private void Upload(int k)
+        {
+            for (int i = k; i < Uploads.Count && !Threads[k].CancellationPending; i += NThreads)
+            {
+                string name = Path.GetFileName(Uploads[i]);
+                prog.AddMessage((UploadFile(Host.Text, User.Text, Pass.Text, Uploads[i]) ? "Uploaded " : "Failed to upload ") + name);
+            }
+        }
+
+        private void T1(object sender, DoWorkEventArgs e) { Upload(0); }
+        private void T2(object sender, DoWorkEventArgs e) { Upload(1); }
+        private void T3(object sender, DoWorkEventArgs e) { Upload(2); }
+        private void T4(object sender, DoWorkEventArgs e) { Upload(3); }
+        private void T5(object sender, DoWorkEventArgs e) { Upload(4); }
+        private void T6(object sender, DoWorkEventArgs e) { Upload(5); }
+        private void T7(object sender, DoWorkEventArgs e) { Upload(6); }
+        private void T8(object sender, DoWorkEventArgs e) { Upload(7); }
+        private void T9(object sender, DoWorkEventArgs e) { Upload(8); }
+        private void T10(object sender, DoWorkEventArgs e) { Upload(9); }
+        private void T11(object sender, DoWorkEventArgs e) { Upload(10); }
+        private void T12(object sender, DoWorkEventArgs e) { Upload(11); }
+        private void T13(object sender, DoWorkEventArgs e) { Upload(12); }
+        private void T14(object sender, DoWorkEventArgs e) { Upload(13); }
+        private void T15(object sender, DoWorkEventArgs e) { Upload(14); }
+        private void T16(object sender, DoWorkEventArgs e) { Upload(15); }
 
         /// <summary>
         /// This runs when the compression worker finishes. Only operations 0, 1 and 4 go on to
