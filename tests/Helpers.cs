@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -53,22 +54,36 @@ static class Helpers
         return file.ToArray();
     }
 
-    /// <summary>Runs body on its own UI thread, where BackgroundWorker events come back as in the program.</summary>
+    private static readonly BlockingCollection<Action> uiWork = new BlockingCollection<Action>();
+
+    /// <summary>
+    /// One UI thread for all tests: under Mono, BackgroundWorker events come back to the thread
+    /// that first made a WindowsFormsSynchronizationContext, as they come back to Main's thread.
+    /// </summary>
+    static Helpers()
+    {
+        Thread thread = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            foreach (Action work in uiWork.GetConsumingEnumerable())
+                work();
+        });
+        thread.IsBackground = true;
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+    }
+
     public static void RunUI(Action body)
     {
         Exception error = null;
-        Thread thread = new Thread(() =>
+        ManualResetEvent done = new ManualResetEvent(false);
+        uiWork.Add(() =>
         {
-            try
-            {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                body();
-            }
+            try { body(); }
             catch (Exception e) { error = e; }
+            done.Set();
         });
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        thread.Join();
+        done.WaitOne();
         if (error != null)
             throw new Exception("UI thread failed", error);
     }
@@ -122,7 +137,6 @@ static class Helpers
     public static Process Server(int port, string arguments)
     {
         Process server = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
-        server.ErrorDataReceived += (s, e) => { };
         server.BeginErrorReadLine();
         server.BeginOutputReadLine();
         for (int i = 0; ; i++)
