@@ -58,7 +58,7 @@ public class IniConfiguration
     /// </summary>
     public static bool Create(String Name)
     {
-        String FullPath = System.IO.Path.Combine(Directory.GetCurrentDirectory(), Name);
+        String FullPath = Path.Combine(Directory.GetCurrentDirectory(), Name);
         if (!File.Exists(FullPath))
             File.Create(FullPath).Close();
         return true;

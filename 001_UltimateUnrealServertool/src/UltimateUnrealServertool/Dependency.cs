@@ -1,10 +1,10 @@
+using System.Windows.Forms;
+using System.IO;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Net;
 using System.Text;
-using System.Windows.Forms;
 namespace UltimateUnrealServertool
 {
     public partial class Dependency : Form
