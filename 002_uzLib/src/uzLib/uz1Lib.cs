@@ -40,7 +40,9 @@ namespace uzLib {
 			int Signature = Reader.ReadInt32();
 			if (Signature != (int)EMUz1Signature.UMSIG_UT99 && Signature != (int)EMUz1Signature.UMSIG_5678)
 				throw new CompressionException(SourceFilename + " has an unknown signature: " + Signature);
-			ReadName(Reader);
+			// The stored name is skipped: the caller names the target.
+			int NameCount = ReadCompactIndex(Reader);
+			Reader.ReadBytes(NameCount < 0 ? -NameCount * 2 : NameCount);
 			byte[] Data = Reader.ReadBytes((int)(Reader.BaseStream.Length - Reader.BaseStream.Position));
 			Codec[] Chain = Signature == (int)EMUz1Signature.UMSIG_5678
 				? new Codec[] { DecodeHuffman, DecodeRLE, DecodeMTF, DecodeBWT, DecodeRLE }
@@ -112,13 +114,6 @@ namespace uzLib {
 				bAnsi &= C < 128;
 			WriteCompactIndex(Writer, bAnsi ? Name.Length + 1 : -(Name.Length + 1));
 			Writer.Write((bAnsi ? Encoding.ASCII : Encoding.Unicode).GetBytes(Name + "\0"));
-		}
-
-		private static String ReadName(BinaryReader Reader)
-		{
-			int Count = ReadCompactIndex(Reader);
-			return Count < 0 ? Encoding.Unicode.GetString(Reader.ReadBytes(-Count * 2)).TrimEnd('\0')
-				: Encoding.GetEncoding(28591).GetString(Reader.ReadBytes(Count)).TrimEnd('\0');
 		}
 
 		private static byte[] EncodeRLE(byte[] Data)
