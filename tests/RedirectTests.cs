@@ -115,7 +115,7 @@ public class RedirectTests
         Process ftp = Server(port, "-m pyftpdlib -i 127.0.0.1 -p " + port + " -w -d " + served + " -u admin -P secret");
         try
         {
-            Go(0, threads: 2, host: "127.0.0.1:" + port);
+            Go(0, threads: 2, host: "127.0.0.1:" + port, passive: true);
             string[] written = Directory.GetFiles(Path.Combine(root, "Redirect"));
             Assert.Equal(4, written.Length);
             foreach (string file in written)
@@ -131,7 +131,7 @@ public class RedirectTests
             foreach (string file in Directory.GetFiles(served))
                 File.Delete(file);
             File.WriteAllBytes(Path.Combine(root, "Maps", "DM-New.unr"), Package());
-            Go(1, threads: 2, host: "127.0.0.1:" + port, passive: true);
+            Go(1, host: "127.0.0.1:" + port);
             Assert.Equal(new[] { Path.Combine(served, "DM-New.unr.uz") }, Directory.GetFiles(served));
         }
         finally
