@@ -124,7 +124,7 @@ namespace UltimateUnrealServertool
                     File.Delete(Filename);
                 else if (_CorIndex == 2)
                 {
-                    String Quarantine = Path.Combine(Path.Combine(Directory.Text, "Quarantine"), Path.GetFileName(Filename));
+                    String Quarantine = Path.Combine(Directory.Text, "Quarantine", Path.GetFileName(Filename));
                     global::System.IO.Directory.CreateDirectory(Path.GetDirectoryName(Quarantine));
                     File.Delete(Quarantine);
                     File.Move(Filename, Quarantine);
@@ -196,7 +196,7 @@ namespace UltimateUnrealServertool
                 try
                 {
                     new WebClient().DownloadFile("http://" + Host.Text + "/" + Name + Extension + (_GameIdx == 0 ? ".uz" : ".uz2"), Temp);
-                    String Target = Path.Combine(Path.Combine(Directory.Text, FolderOf(Extension)), Name + Extension);
+                    String Target = Path.Combine(Directory.Text, FolderOf(Extension), Name + Extension);
                     if (_GameIdx == 0)
                         UZ.DecompressUZ1(Temp, Target);
                     else

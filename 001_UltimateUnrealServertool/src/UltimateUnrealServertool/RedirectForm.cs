@@ -828,7 +828,7 @@ namespace UltimateUnrealServertool
                     return;
                 }
                 string name = Path.GetFileName(file);
-                string target = Path.Combine(Path.Combine(Directory.Text, "Redirect"), name + (bUZ2 ? ".uz2" : ".uz"));
+                string target = Path.Combine(Directory.Text, "Redirect", name + (bUZ2 ? ".uz2" : ".uz"));
                 compindex++;
                 if ((!bStock && IsStockFile(name)) || (!bDoAll && File.Exists(target)))
                     prog.AddMessage("Skipped " + name);
