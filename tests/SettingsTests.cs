@@ -54,4 +54,24 @@ public class SettingsTests
             dependency.Dispose();
         });
     }
+
+    [Fact]
+    public void KeysMatchOnlyTheirWholeName()
+    {
+        string work = TempDir();
+        Directory.SetCurrentDirectory(work);
+        IniConfiguration.Sections.Clear();
+        File.WriteAllText(Path.Combine(work, "config.ini"), "[RedirectForm]\nDirectory0=/srv/extra\nDirectory=/srv/ut99\nDirectories=1\n");
+        IniConfiguration.Init();
+        RunUI(() =>
+        {
+            RedirectForm redirect = new RedirectForm();
+            Assert.Equal("/srv/ut99", Field<Label>(redirect, "Directory").Text);
+            Assert.Equal("/srv/extra", Field<ListBox>(redirect, "Directories").Items[0]);
+            redirect.Dispose();
+        });
+        IniConfiguration.WriteString("Directory", "/srv/ut2004");
+        Assert.Equal("/srv/extra", IniConfiguration.ReadString("Directory0"));
+        Assert.Equal("/srv/ut2004", IniConfiguration.ReadString("Directory"));
+    }
 }

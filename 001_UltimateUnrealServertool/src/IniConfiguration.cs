@@ -29,26 +29,32 @@ public class IniConfiguration
         StreamReader R = File.OpenText(FullPath);
         int Section = -1;
         Sections.Clear();
-        while ((Line = R.ReadLine()) != null)
+        try
         {
-            if (Line != "")
+            while ((Line = R.ReadLine()) != null)
             {
-                // Any non-empty line ending in "]" starts a section; "[Dependency]" is stored as
-                // "Dependency".
-                if (Line.EndsWith("]"))
+                if (Line != "")
                 {
-                    Sections.Add(new List<String>());
-                    Section++;
-                    Sections[Section].Add(Line.Substring(1, Line.Length - 2));
-                }
-                else
-                {
-                    // A key line before the first header indexes Sections[-1] and throws.
-                    Sections[Section].Add(Line);
+                    // Any non-empty line ending in "]" starts a section; "[Dependency]" is stored as
+                    // "Dependency".
+                    if (Line.EndsWith("]"))
+                    {
+                        Sections.Add(new List<String>());
+                        Section++;
+                        Sections[Section].Add(Line.Substring(1, Line.Length - 2));
+                    }
+                    else if (Section >= 0)
+                    {
+                        // Lines before the first header belong to no section and are skipped.
+                        Sections[Section].Add(Line);
+                    }
                 }
             }
         }
-        R.Close();
+        finally
+        {
+            R.Close();
+        }
         return true;
     }
 
@@ -115,9 +121,9 @@ public class IniConfiguration
     {
         for (int i = 1; i < Sections[Index].Count; i++)
         {
-            // Matching is by prefix, so "Directory" also matches "Directory0=..." and the first
-            // matching line in file order wins.
-            if (Sections[Index][i].Length >Entry.Length && Sections[Index][i].Substring(0,Entry.Length) == Entry)
+            // Matching is on the key and its "=", so "Directory" does not match "Directory0=...";
+            // the first matching line in file order wins.
+            if (Sections[Index][i].Length >Entry.Length && Sections[Index][i].Substring(0,Entry.Length+1) == Entry+"=")
             {
                 // Skips the key and the one character after it; with "Replace=True" this compares
                 // "true".
@@ -132,7 +138,7 @@ public class IniConfiguration
     {
         for (int i = 1; i < Sections[Index].Count; i++)
         {
-            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length) == Entry)
+            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length + 1) == Entry + "=")
             {
                 // Throws FormatException when the value after the key is not a whole number.
                 return Convert.ToInt32(Sections[Index][i].Substring(Entry.Length + 1));
@@ -145,7 +151,7 @@ public class IniConfiguration
     {
         for (int i = 1; i < Sections[Index].Count; i++)
         {
-            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length) == Entry)
+            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length + 1) == Entry + "=")
             {
                 return Sections[Index][i].Substring(Entry.Length + 1);
             }
@@ -157,7 +163,7 @@ public class IniConfiguration
     {
         for (int i = 1; i < Sections[Index].Count; i++)
         {
-            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length) == Entry)
+            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length + 1) == Entry + "=")
             {
                 String Val;
                 if (cValue) Val = "True"; else Val = "False";
@@ -175,7 +181,7 @@ public class IniConfiguration
     {
         for (int i = 1; i < Sections[Index].Count; i++)
         {
-            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length) == Entry)
+            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length + 1) == Entry + "=")
             {
                 Sections[Index][i] = Entry + "=" + Val;
                 return;
@@ -188,7 +194,7 @@ public class IniConfiguration
     {
         for (int i = 1; i < Sections[Index].Count; i++)
         {
-            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length) == Entry)
+            if (Sections[Index][i].Length > Entry.Length && Sections[Index][i].Substring(0, Entry.Length + 1) == Entry + "=")
             {
                 Sections[Index][i] = Entry + "=" + Val;
                 return;
