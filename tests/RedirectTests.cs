@@ -24,14 +24,15 @@ public class RedirectTests
         File.WriteAllBytes(Path.Combine(extra, "Extra.u"), Package("Engine", "Core"));
     }
 
-    /// <summary>Fills the window as a user would, presses Go and waits for the closing line.</summary>
-    private List<string> Go(int operation, int compression = 0, bool exclude = false, int threads = 1, string host = "", bool passive = false, Action<RedirectForm> started = null)
+    /// <summary>Fills the window as a user would after Browse, presses Go and waits for the closing line.</summary>
+    private List<string> Go(int operation, int compression = 0, bool exclude = false, int threads = 1, string host = "", bool passive = false, Action<RedirectForm> started = null, int presses = 1)
     {
         List<string> messages = null;
         RunUI(() =>
         {
             RedirectForm form = new RedirectForm();
             Field<Label>(form, "Directory").Text = root;
+            SetField(form, "bHasPath", true);
             Field<ListBox>(form, "Directories").Items.Add(extra);
             Field<ComboBox>(form, "Operation").SelectedIndex = operation;
             Field<ComboBox>(form, "Compression").SelectedIndex = compression;
@@ -43,9 +44,12 @@ public class RedirectTests
             Field<CheckBox>(form, "Passive").Checked = passive;
             if (started != null)
                 started(form);
-            Click(form, "button1_Click");
-            messages = WaitFinished(form);
-            form.prog.Close();
+            for (int i = 0; i < presses; i++)
+            {
+                Click(form, "button1_Click");
+                messages = WaitFinished(form);
+                form.prog.Close();
+            }
             form.Dispose();
         });
         return messages;
@@ -115,7 +119,9 @@ public class RedirectTests
         Process ftp = Server(port, "-m pyftpdlib -i 127.0.0.1 -p " + port + " -w -d " + served + " -u admin -P secret");
         try
         {
-            Go(0, threads: 2, host: "127.0.0.1:" + port, passive: true);
+            // Go is pressed twice on one window; the second press uploads again.
+            List<string> messages = Go(0, threads: 2, host: "127.0.0.1:" + port, passive: true, presses: 2);
+            Assert.Equal(4, messages.FindAll(m => m.StartsWith("Uploaded")).Count);
             string[] written = Directory.GetFiles(Path.Combine(root, "Redirect"));
             Assert.Equal(4, written.Length);
             foreach (string file in written)

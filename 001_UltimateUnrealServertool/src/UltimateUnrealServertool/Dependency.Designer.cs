@@ -355,6 +355,9 @@ namespace UltimateUnrealServertool
 
         private void button1_Click(object sender, EventArgs e)
         {
+            // While the processor is busy a run is still going, and a second press is ignored.
+            if (processor.IsBusy)
+                return;
             if (bHasPath && IsValidPath())
             {
                 if (Game.SelectedIndex < 0)

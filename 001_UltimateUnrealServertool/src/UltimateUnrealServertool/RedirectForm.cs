@@ -516,7 +516,10 @@ namespace UltimateUnrealServertool
             catch (Exception ex)
             {
                 // Any failure from connecting, reading or writing is reported here, and the method
-                // returns without rethrowing, so the caller carries on with the next file.
+                // returns without rethrowing, so the caller carries on with the next file. The
+                // file and the request's connection are released first.
+                fileStream.Close();
+                ftpWebRequest.Abort();
                 MessageBox.Show(ex.Message, "Upload Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return false;
             }
@@ -590,9 +593,12 @@ namespace UltimateUnrealServertool
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
-            // The label starts with placeholder text, so this check passes even before a folder
-            // has been chosen; the folder structure is not checked here.
-            if (bHasPath == true || Directory.Text.Length >= 1)
+            // While the processor is busy a run is still going, and a second press is ignored.
+            if (processor.IsBusy)
+                return;
+            // A folder chosen with Browse is taken as it is; a saved one must hold the five
+            // server subfolders, so the label's placeholder text does not pass.
+            if (bHasPath == true || IsValidPath())
             {
                 // The ini file is created before the settings are read for a run, so every press
                 // of Go starts by doing this.
@@ -600,6 +606,7 @@ namespace UltimateUnrealServertool
                 procindex = 0;
                 compindex = 0;
                 maxinc = 0;
+                bUpload = false;
                 // This is read once per press; workers started later use this count even if the
                 // spinner is changed while the run is going.
                 NThreads = decimal.ToInt32(NThread.Value);
@@ -716,7 +723,7 @@ namespace UltimateUnrealServertool
             }
             else
             {
-                // Shown only when the label text is empty and no folder has been picked.
+                // Shown when no folder has been picked and the label holds no server folder.
                 MessageBox.Show("You must input a valid server path. UltimateUnrealtool will create the correct sub directories.");
             }
         }
@@ -903,7 +910,7 @@ namespace UltimateUnrealServertool
 
         /// <summary>
         /// This runs when the compression worker finishes. Only operations 0, 1 and 4 go on to
-        /// upload, and bUpload makes sure this happens at most once per form instance.
+        /// upload, and bUpload makes sure this happens at most once per press of Go.
         /// </summary>
         private void processor_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
