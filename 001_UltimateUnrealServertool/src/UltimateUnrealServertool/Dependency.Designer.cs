@@ -271,7 +271,7 @@ namespace UltimateUnrealServertool
         private String[] Animations;
         private System.ComponentModel.BackgroundWorker processor;
 
-        public ProgressFiorm prog;
+        public ProgressForm prog;
 
         private bool bHasPath = false;
         private bool bReplace = false;
@@ -280,7 +280,7 @@ namespace UltimateUnrealServertool
 
         private void Initialize()
         {
-            prog = new ProgressFiorm(processor, null);
+            prog = new ProgressForm(processor, null);
             prog.Show();
             Dependencies = new System.Collections.Generic.List<string>();
         }

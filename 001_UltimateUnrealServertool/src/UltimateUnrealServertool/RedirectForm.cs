@@ -44,7 +44,7 @@ namespace UltimateUnrealServertool
         private int NThreads = 0;
         private bool bDoAll = false;
         private bool bUpload = false;
-        public ProgressFiorm prog;
+        public ProgressForm prog;
         private Label label6;
         private CheckBox Passive;
         private Label label8;
@@ -467,9 +467,9 @@ namespace UltimateUnrealServertool
             // With NThreads at 0 this is an empty array and no upload workers will ever be
             // started.
             Threads = new BackgroundWorker[NThreads];
-            ProgressFiorm progressFiorm = new ProgressFiorm(processor, Threads);
-            prog = progressFiorm;
-            progressFiorm.Show();
+            ProgressForm progressForm = new ProgressForm(processor, Threads);
+            prog = progressForm;
+            progressForm.Show();
         }
         private bool UploadFile(string _UploadPath, string _FTPUser, string _FTPPass, string _FileName)
         {

@@ -10,7 +10,7 @@ namespace UltimateUnrealServertool
     /// threads; Cancel asks the processor and every started worker to stop, and a closing line
     /// follows once none of them is busy.
     /// </summary>
-    public class ProgressFiorm : Form
+    public class ProgressForm : Form
     {
         private BackgroundWorker processor;
         /// <summary>
@@ -22,7 +22,7 @@ namespace UltimateUnrealServertool
         private Button Cancel;
         private Timer Watch;
 
-        public ProgressFiorm(BackgroundWorker processor, BackgroundWorker[] Threads)
+        public ProgressForm(BackgroundWorker processor, BackgroundWorker[] Threads)
         {
             this.processor = processor;
             this.Threads = Threads;
