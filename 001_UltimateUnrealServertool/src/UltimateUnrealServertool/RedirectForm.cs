@@ -451,12 +451,7 @@ namespace UltimateUnrealServertool
         /// </summary>
         private bool IsValidPath()
         {
-            int flag;
-            if (global::System.IO.Directory.Exists(Directory.Text + "\\System") && global::System.IO.Directory.Exists(Directory.Text + "\\Maps") && global::System.IO.Directory.Exists(Directory.Text + "\\Sounds") && global::System.IO.Directory.Exists(Directory.Text + "\\Music") && global::System.IO.Directory.Exists(Directory.Text + "\\Textures"))
-                flag = 1;
-            else
-                flag = 0;
-            return flag != 0;
+            return global::System.IO.Directory.Exists(Directory.Text + "\\System") && global::System.IO.Directory.Exists(Directory.Text + "\\Maps") && global::System.IO.Directory.Exists(Directory.Text + "\\Sounds") && global::System.IO.Directory.Exists(Directory.Text + "\\Music") && global::System.IO.Directory.Exists(Directory.Text + "\\Textures");
         }
         /// <summary>
         /// The worker array is sized from NThreads but all its slots are null here. The progress
@@ -467,9 +462,8 @@ namespace UltimateUnrealServertool
             // With NThreads at 0 this is an empty array and no upload workers will ever be
             // started.
             Threads = new BackgroundWorker[NThreads];
-            ProgressForm progressForm = new ProgressForm(processor, Threads);
-            prog = progressForm;
-            progressForm.Show();
+            prog = new ProgressForm(processor, Threads);
+            prog.Show();
         }
         private bool UploadFile(string _UploadPath, string _FTPUser, string _FTPPass, string _FileName)
         {
@@ -491,19 +485,19 @@ namespace UltimateUnrealServertool
             ftpWebRequest.ContentLength = fileInfo.Length;
             // The buffer and both reads use 16384 bytes (16 KiB). A 40000-byte file is sent as
             // 16384 + 16384 + 7232 bytes, and the next read returns 0, which ends the loop.
-            int num1 = 16384;
-            byte[] buffer = new byte[16384];
+            int bufferSize = 16384;
+            byte[] buffer = new byte[bufferSize];
             FileStream fileStream = fileInfo.OpenRead();
             try
             {
                 Stream requestStream = ftpWebRequest.GetRequestStream();
-                int num2 = fileStream.Read(buffer, 0, 16384);
+                int bytesRead = fileStream.Read(buffer, 0, bufferSize);
                 // Read returns 0 only at end of file; a short read in between still gets written
                 // and the loop goes on.
-                while (num2 != 0)
+                while (bytesRead != 0)
                 {
-                    requestStream.Write(buffer, 0, num2);
-                    num2 = fileStream.Read(buffer, 0, num1);
+                    requestStream.Write(buffer, 0, bytesRead);
+                    bytesRead = fileStream.Read(buffer, 0, bufferSize);
                 }
                 requestStream.Close();
                 if (requestStream != null)
@@ -548,12 +542,7 @@ namespace UltimateUnrealServertool
         /// </summary>
         private bool IsUFile(string str)
         {
-            int flag;
-            if (!str.EndsWith(".u") && !str.EndsWith(".utx") && !str.EndsWith(".umx") && !str.EndsWith(".uax") && !str.EndsWith(".unr") && !str.EndsWith(".ut2") && !str.EndsWith(".ukx") && !str.EndsWith(".usx"))
-                flag = 0;
-            else
-                flag = 1;
-            return flag != 0;
+            return str.EndsWith(".u") || str.EndsWith(".utx") || str.EndsWith(".umx") || str.EndsWith(".uax") || str.EndsWith(".unr") || str.EndsWith(".ut2") || str.EndsWith(".ukx") || str.EndsWith(".usx");
         }
         /// <summary>
         /// bHasPath is set only when the dialog returns OK; cancelling leaves both the label and
@@ -598,7 +587,7 @@ namespace UltimateUnrealServertool
                 return;
             // A folder chosen with Browse is taken as it is; a saved one must hold the five
             // server subfolders, so the label's placeholder text does not pass.
-            if (bHasPath == true || IsValidPath())
+            if (bHasPath || IsValidPath())
             {
                 // The ini file is created before the settings are read for a run, so every press
                 // of Go starts by doing this.
@@ -767,8 +756,7 @@ namespace UltimateUnrealServertool
             // constructor reads back.
             IniConfiguration.WriteString("Pass", Pass.Text);
             IniConfiguration.WriteInt("Compression", Compression.SelectedIndex);
-            decimal value = NThread.Value;
-            IniConfiguration.WriteInt("Threads", decimal.ToInt32(value));
+            IniConfiguration.WriteInt("Threads", decimal.ToInt32(NThread.Value));
             // The count is written before the entries; the constructor relies on it to know how
             // many "DirectoryN" keys to read.
             IniConfiguration.WriteInt("Directories", Directories.Items.Count);
