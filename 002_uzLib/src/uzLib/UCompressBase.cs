@@ -84,10 +84,10 @@ namespace uzLib {
 		/// Copying the event to a local first means a handler removed on another thread between the
 		/// null check and the call cannot cause a null dereference.
 		/// </summary>
-		protected void raise_CompressionUpdateEvent(uint value0, uint value1, String value2, ref bool value3)
-		{ uzUpdateEventHandler handler = CompressionUpdateEvent; if (handler != null) handler(value0, value1, value2, ref value3); }
-		protected void raise_DecompressionUpdateEvent(uint value0, uint value1, String value2, ref bool value3)
-		{ uzUpdateEventHandler handler = DecompressionUpdateEvent; if (handler != null) handler(value0, value1, value2, ref value3); }
+		protected void raise_CompressionUpdateEvent(uint ReadBytes, uint TotalByteCount, String Message, ref bool bCancel)
+		{ uzUpdateEventHandler handler = CompressionUpdateEvent; if (handler != null) handler(ReadBytes, TotalByteCount, Message, ref bCancel); }
+		protected void raise_DecompressionUpdateEvent(uint ReadBytes, uint TotalByteCount, String Message, ref bool bCancel)
+		{ uzUpdateEventHandler handler = DecompressionUpdateEvent; if (handler != null) handler(ReadBytes, TotalByteCount, Message, ref bCancel); }
 
 		private static uint U_PKG_MAGIC_NUMBER = 0x9E2A83C1;
 
