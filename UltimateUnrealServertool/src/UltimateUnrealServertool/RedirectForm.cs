@@ -80,18 +80,18 @@ namespace UltimateUnrealServertool
                 NThread.Value = IniConfiguration.ReadInt("Threads");
                 // The count key says how many "DirectoryN" keys follow, numbered from 0;
                 // FormClosing writes them in this same form.
-                int num = IniConfiguration.ReadInt("Directories");
+                int count = IniConfiguration.ReadInt("Directories");
                 int i = 0;
                 // Guarding the do-while keeps a count of 0 or less from reading "Directory0" and
                 // adding a bogus entry.
-                if (0 < num)
+                if (0 < count)
                 {
                     do
                     {
                         Directories.Items.Add(IniConfiguration.ReadString("Directory" + i));
                         i++;
                     }
-                    while (i < num);
+                    while (i < count);
                 }
             }
         }
@@ -525,15 +525,15 @@ namespace UltimateUnrealServertool
         /// </summary>
         private void StopThreads()
         {
-            int num = 0;
+            int k = 0;
             if (0 < NThreads)
             {
                 do
                 {
-                    Threads[num].CancelAsync();
-                    num++;
+                    Threads[k].CancelAsync();
+                    k++;
                 }
-                while (num < NThreads);
+                while (k < NThreads);
             }
         }
         /// <summary>
@@ -641,16 +641,16 @@ namespace UltimateUnrealServertool
                     bUpload = true;
                     Initialize();
                     LoadUploadFiles();
-                    int num = 0;
+                    int k = 0;
                     if (0 < NThreads)
                     {
                         do
                         {
                             // A new worker is made for each slot on every run. Slot k gets handler
                             // T(k+1), and the 16 cases match the spinner's maximum of 16.
-                            Threads[num] = new BackgroundWorker();
-                            Threads[num].WorkerSupportsCancellation = true;
-                            switch (num)
+                            Threads[k] = new BackgroundWorker();
+                            Threads[k].WorkerSupportsCancellation = true;
+                            switch (k)
                             {
                                 case 0:
                                     Threads[0].DoWork += (T1);
@@ -703,10 +703,10 @@ namespace UltimateUnrealServertool
                             }
                             // Every worker is started right after it is wired, so the early ones
                             // may already be running while the later ones are still being created.
-                            Threads[num].RunWorkerAsync();
-                            num++;
+                            Threads[k].RunWorkerAsync();
+                            k++;
                         }
-                        while (num < NThreads);
+                        while (k < NThreads);
                     }
                 }
             }
@@ -729,15 +729,15 @@ namespace UltimateUnrealServertool
         {
             // Items are removed from the highest selected index down, so removing one never moves
             // the lower indices still to be removed.
-            int num = Directories.SelectedIndices.Count - 1;
-            if (0 > num)
+            int i = Directories.SelectedIndices.Count - 1;
+            if (0 > i)
                 return;
             do
             {
-                Directories.Items.RemoveAt(Directories.SelectedIndices[num]);
-                num--;
+                Directories.Items.RemoveAt(Directories.SelectedIndices[i]);
+                i--;
             }
-            while (0 <= num);
+            while (0 <= i);
         }
         /// <summary>
         /// The section is cleared before it is written, so "DirectoryN" keys from a longer, older
@@ -760,16 +760,16 @@ namespace UltimateUnrealServertool
             // The count is written before the entries; the constructor relies on it to know how
             // many "DirectoryN" keys to read.
             IniConfiguration.WriteInt("Directories", Directories.Items.Count);
-            int num = 0;
+            int i = 0;
             // With an empty list only the count of 0 is stored, and the do-while body never runs.
             if (0 >= Directories.Items.Count)
                 return;
             do
             {
-                IniConfiguration.WriteString("Directory" + num, (string)Directories.Items[num]);
-                num++;
+                IniConfiguration.WriteString("Directory" + i, (string)Directories.Items[i]);
+                i++;
             }
-            while (num < Directories.Items.Count);
+            while (i < Directories.Items.Count);
         }
 
         /// <summary>
@@ -910,16 +910,16 @@ namespace UltimateUnrealServertool
                 {
                     bUpload = true;
                     LoadUploadFiles();
-                    int num = 0;
+                    int k = 0;
                     if (0 < NThreads)
                     {
                         do
                         {
                             // Fills the slots that Initialize allocated; the slot-to-handler
                             // mapping must stay the same as in button1_Click.
-                            Threads[num] = new BackgroundWorker();
-                            Threads[num].WorkerSupportsCancellation = true;
-                            switch (num)
+                            Threads[k] = new BackgroundWorker();
+                            Threads[k].WorkerSupportsCancellation = true;
+                            switch (k)
                             {
                                 case 0:
                                     Threads[0].DoWork +=T1;
@@ -970,10 +970,10 @@ namespace UltimateUnrealServertool
                                     Threads[15].DoWork +=(T16);
                                     break;
                             }
-                            Threads[num].RunWorkerAsync();
-                            num++;
+                            Threads[k].RunWorkerAsync();
+                            k++;
                         }
-                        while (num < NThreads);
+                        while (k < NThreads);
                     }
                 }
             }
